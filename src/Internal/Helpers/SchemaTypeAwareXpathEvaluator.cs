@@ -1,0 +1,73 @@
+using System;
+using System.Globalization;
+using System.Text;
+using Enterprise.Backup.MetadataStore.Configuration.XmlDataObjects.DatabaseSchema;
+using System.Xml;
+using System.Xml.Schema;
+
+namespace Enterprise.Backup.MetadataStore.Internal.Helpers
+{
+	/// <summary>
+	/// Converts each XPath match to the .NET type its XSD datatype maps to, after validating the
+	/// whole document on load.
+	/// </summary>
+	class SchemaTypeAwareXpathEvaluator : IXpathEvaluator
+	{
+		private readonly XmlDocument _xmlDocument;
+
+		public SchemaTypeAwareXpathEvaluator(string xml, XmlSchemaSet payloadSchemaSet)
+		{
+			// Resolver is null so loading never fetches external DTDs or entities; the schema set
+			// attached here is what Validate checks against.
+			_xmlDocument = new XmlDocument
+			               {
+			               	XmlResolver = null,
+			               	Schemas = payloadSchemaSet,
+			               };
+
+			_xmlDocument.LoadXml(xml);
+
+			var metadataErrors = new StringBuilder();
+			// Validation errors are collected rather than thrown, so every message can go into a
+			// single exception.
+			_xmlDocument.Validate((s, args) => metadataErrors.AppendLine(args.Message));
+
+			if (_xmlDocument.SchemaInfo.Validity == XmlSchemaValidity.Invalid)
+			{
+				throw new ApplicationException("XML document doesn't match to the xml schema. Errors: " + metadataErrors);
+			}
+		}
+
+		public object EvaluateXpath(IndexedField field)
+		{
+			var foundNode = _xmlDocument.SelectSingleNode(field.XPathSelectQuery);
+			if (foundNode == null)
+			{
+				return null;
+			}
+
+			var xsdType = foundNode.SchemaInfo.SchemaType;
+
+			// Nodes with no simple XSD datatype, such as complex or unvalidated elements, yield
+			// null instead of a guessed value.
+			if (xsdType == null || xsdType.Datatype == null)
+			{
+				return null;
+			}
+
+			// Attributes carry their text in Value; for elements InnerText joins all descendant
+			// text.
+			var inputStringValue = (foundNode is XmlAttribute) ? foundNode.Value : foundNode.InnerText;
+			var dotNetType = xsdType.Datatype.ValueType;
+
+			// We can't use Convert.ChangeType for DateTime, because not all formats are convertible
+			// to DateTime without type information. Well, if you use universal format and no time zones in strings, everything is ok.
+			// We are creating "RoundtripKind" DateTime kind because we don't need to store time zone information
+			object value = dotNetType == typeof(DateTime)
+				? DateTime.Parse(inputStringValue, CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind).ToUniversalTime() 
+				: Convert.ChangeType(inputStringValue, dotNetType);
+
+			return value;		
+		}
+	}
+}

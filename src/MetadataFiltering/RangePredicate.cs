@@ -1,0 +1,32 @@
+using System.Runtime.Serialization;
+
+namespace Enterprise.Backup.MetadataStore.MetadataFiltering
+{
+    /// <summary>
+    /// Field value between two bounds. InvertRegion selects values outside them.
+    /// </summary>
+    [DataContract]
+    public sealed class RangePredicate : FieldPredicate
+    {
+        public RangePredicate(string fieldName, object rangeValueLeft, object rangeValueRight, bool invertRegion)
+            : base(fieldName)
+        {
+            RangeValueLeft = rangeValueLeft;
+            RangeValueRight = rangeValueRight;
+            InvertRegion = invertRegion;
+        }
+
+        /// <summary>
+        /// Without DataMember, these are left out of data contract serialization.
+        /// </summary>
+        public object RangeValueLeft { get; private set; }
+        public object RangeValueRight { get; private set; }
+        public bool InvertRegion { get; private set; }
+
+        public override string ToString()
+        {
+            return base.ToString() + string.Format(", {0}: {1}, {2}: {3}, ", "RangeValueLeft", RangeValueLeft, "RangeValueRight", RangeValueRight)
+                   + string.Format("{0}: {1}", "InvertRegion", InvertRegion);
+        }
+    }
+}

@@ -1,0 +1,15 @@
+namespace Enterprise.Backup.MetadataStore
+{
+    public enum StatisticsFunctions
+    {
+        /// <summary>
+        /// None means no aggregate function is applied.
+        /// </summary>
+        None,
+        Count,
+        CountDistinct,
+        Sum,
+        Min,
+        Max
+    }
+}
