@@ -7,7 +7,7 @@ namespace Enterprise.Backup.MetadataStore.Internal.Helpers
     /// </summary>
     public static class SqlExceptionHelper
     {
-        public static bool IsUniqueElementException(SqlException exception)
+        public static bool IsUniqueElementException(this SqlException exception)
         {
             // True for either unique-index or unique-constraint violations. Both mean a duplicate
             // key.

@@ -1,0 +1,11 @@
+using System;
+
+namespace Enterprise.Common.DatabaseAccess
+{
+    /// <summary>
+    /// A connection bound to the current thread until it is disposed.
+    /// </summary>
+    public interface IThreadConnection : IDisposable
+    {
+    }
+}

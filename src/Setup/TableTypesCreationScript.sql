@@ -1,0 +1,5 @@
+CREATE TYPE [dbo].[AdObjectsTableType] AS TABLE
+(
+    [ObjectGUID] uniqueidentifier
+)
+GO
