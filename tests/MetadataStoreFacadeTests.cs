@@ -239,6 +239,18 @@ namespace Enterprise.Backup.MetadataStore.Tests
         }
 
         [Fact]
+        public void Transaction_scoped_delete_commits_the_callback_store_work_with_it()
+        {
+            var first = InsertSizes(1, 2);
+            var scopedFacade = new TransactionScopeDecoratedMetadataStoreFacade(_facade, IsolationLevel.ReadCommitted);
+
+            scopedFacade.MetadataCleaner.DeleteMetadata(first,
+                () => _facade.MetadataUpdater.UpdateMetadata(first + 1, metadata => metadata.Xml = metadata.Xml.Replace("r1", "kept")));
+
+            Assert.Equal(new[] { "kept" }, _facade.MetadataProvider.EnumerateMetadata(new EverythingMatchExpression()).Select(metadata => TestStore.Read(metadata).Name));
+        }
+
+        [Fact]
         public void Transaction_scoped_work_in_a_scope_not_completed_is_rolled_back()
         {
             var scopedFacade = new TransactionScopeDecoratedMetadataStoreFacade(_facade, IsolationLevel.ReadCommitted);
