@@ -98,7 +98,7 @@ namespace Enterprise.Backup.MetadataStore.Tests
         }
 
         /// <summary>
-        /// Read once the queue has finished: a queued insert commits after its callbacks have run.
+        /// Read once the queue has finished.
         /// </summary>
         private static MetadataProvidingResult ReadAll(IDatabaseConnectionFactory connectionFactory)
         {

@@ -1,7 +1,9 @@
 using System;
 using System.Data;
+using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.Serialization;
 using Enterprise.Backup.MetadataStore.Internal.DataAccessLayer.SqlServerCode.Filtering;
 using Enterprise.Backup.MetadataStore.Internal.DependencyInjection;
 using Enterprise.Backup.MetadataStore.MetadataFiltering;
@@ -52,6 +54,7 @@ namespace Enterprise.Backup.MetadataStore.Tests
             Assert.Equal("(1=1)", Generate(new EverythingMatchExpression()).SqlExpression);
             Assert.Equal("(1!=1)", Generate(new NothingMatchExpression()).SqlExpression);
             Assert.Equal("(m.[Size] IN (@p_0,@p_1))", Generate(new EnumerationPredicate("Size", new object[] { 1, 2 })).SqlExpression);
+            Assert.Equal("(1!=1)", Generate(new EnumerationPredicate("Size", new object[0])).SqlExpression);
             Assert.Equal("(m.[Size] BETWEEN @p_0 AND @p_1)", Generate(new RangePredicate("Size", 1, 9, false)).SqlExpression);
             Assert.Equal("(m.[Size] NOT BETWEEN @p_0 AND @p_1)", Generate(new RangePredicate("Size", 1, 9, true)).SqlExpression);
             Assert.Equal("(m.[a]]b] = @p_0)", Generate(new BinaryPredicate("a]b", BinaryPredicateTypes.IsEqualTo, 1)).SqlExpression);
@@ -68,6 +71,28 @@ namespace Enterprise.Backup.MetadataStore.Tests
             var parameter = (SqlTableTypeParameterData) filter.ExpressionParameters.Single();
             Assert.Equal("dbo.AdObjectsTableType", parameter.TypeName);
             Assert.Equal(guid.ToString(), ((DataTable) parameter.Value).Rows[0]["ObjectGUID"]);
+        }
+
+        [Fact]
+        public void Filters_keep_their_values_through_data_contract_serialization()
+        {
+            var guid = Guid.NewGuid();
+            var filter = new AndAggregatedExpression(new AdObjectsFilteringExpression("ObjectGuid", new[] { guid }),
+                new RangePredicate("Size", 1, 9, true), new OrAggregatedExpression(new NothingMatchExpression(), new EverythingMatchExpression()));
+            var serializer = new DataContractSerializer(typeof (MetadataProvidingCriteria), new[]
+            {
+                typeof (AndAggregatedExpression), typeof (OrAggregatedExpression), typeof (AdObjectsFilteringExpression),
+                typeof (RangePredicate), typeof (NothingMatchExpression), typeof (EverythingMatchExpression)
+            });
+            var stream = new MemoryStream();
+            serializer.WriteObject(stream, new MetadataProvidingCriteria(0, 10, 1) { FilteringCriteria = filter });
+            stream.Position = 0;
+
+            var received = Generate(((MetadataProvidingCriteria) serializer.ReadObject(stream)).FilteringCriteria);
+
+            Assert.Equal(Generate(filter).SqlExpression, received.SqlExpression);
+            Assert.Equal(new object[] { guid.ToString(), 1, 9 },
+                received.ExpressionParameters.Select(parameter => parameter.Value is DataTable ? ((DataTable) parameter.Value).Rows[0][0] : parameter.Value));
         }
 
         [Fact]

@@ -205,6 +205,11 @@ namespace Enterprise.Backup.MetadataStore.Tests
 
             Assert.Equal("changed", TestStore.Read(_facade.MetadataProvider.GetMetadataById(id)).Name);
             Assert.Equal(1u, _facade.MetadataProvider.GetMetadataCount(new BinaryPredicate("Name", BinaryPredicateTypes.IsEqualTo, "changed")));
+
+            _facade.MetadataUpdater.UpdateMetadata(id, metadata => metadata.Xml = metadata.Xml.Replace("10:00:00Z", "12:00:00"));
+
+            Assert.Equal(1u, _facade.MetadataProvider.GetMetadataCount(
+                new BinaryPredicate("Created", BinaryPredicateTypes.IsEqualTo, new DateTime(2026, 12, 1, 12, 0, 0, DateTimeKind.Utc))));
         }
 
         [Fact]

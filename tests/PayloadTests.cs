@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Xml.Schema;
@@ -43,12 +44,39 @@ namespace Enterprise.Backup.MetadataStore.Tests
         }
 
         [Fact]
+        public void Schema_aware_evaluator_reads_decimals_and_booleans_in_their_schema_form_whatever_the_culture()
+        {
+            var schemaSet = new XmlSchemaSet();
+            schemaSet.Add(XmlSchema.Read(new StringReader("<xs:schema xmlns:xs='http://www.w3.org/2001/XMLSchema'><xs:element name='R'>"
+                + "<xs:complexType><xs:sequence><xs:element name='D' type='xs:decimal'/><xs:element name='B' type='xs:boolean'/>"
+                + "</xs:sequence></xs:complexType></xs:element></xs:schema>"), null));
+            var commaCulture = (CultureInfo) CultureInfo.InvariantCulture.Clone();
+            commaCulture.NumberFormat.NumberDecimalSeparator = ",";
+            commaCulture.NumberFormat.NumberGroupSeparator = ".";
+            var previousCulture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = commaCulture;
+            try
+            {
+                var evaluator = new SchemaTypeAwareXpathEvaluator("<R><D>1.5</D><B>1</B></R>", schemaSet);
+
+                Assert.Equal(1.5m, evaluator.EvaluateXpath(new IndexedField { XPathSelectQuery = "/R/D" }));
+                Assert.Equal(true, evaluator.EvaluateXpath(new IndexedField { XPathSelectQuery = "/R/B" }));
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = previousCulture;
+            }
+        }
+
+        [Fact]
         public void Typed_evaluator_gives_strings_but_for_datetime_fields_in_utc()
         {
             var evaluator = new TypedXpathEvaluator(Payload);
 
             Assert.Equal("777", evaluator.EvaluateXpath(Field("Size")));
             Assert.Equal(new DateTime(2026, 12, 1, 10, 0, 0, DateTimeKind.Utc), evaluator.EvaluateXpath(Field("Created")));
+            Assert.Equal(new DateTime(2026, 12, 1, 12, 0, 0, DateTimeKind.Utc),
+                new TypedXpathEvaluator(Payload.Replace("+02:00", "")).EvaluateXpath(Field("Created")));
             Assert.Null(evaluator.EvaluateXpath(new IndexedField { XPathSelectQuery = "/Backup/Missing" }));
         }
 

@@ -15,10 +15,9 @@ namespace Enterprise.Backup.MetadataStore.MetadataFiltering
             AdObjectsGuids = adObjectsGuids;
         }
 
-        /// <summary>
-        /// These properties carry no DataMember, so data contract serialization leaves them out.
-        /// </summary>
+        [DataMember]
         public string FieldName { get; private set; }
+        [DataMember]
         public Guid[] AdObjectsGuids { get; private set; }
 
         public override string ToString()

@@ -16,11 +16,11 @@ namespace Enterprise.Backup.MetadataStore.MetadataFiltering
             InvertRegion = invertRegion;
         }
 
-        /// <summary>
-        /// Without DataMember, these are left out of data contract serialization.
-        /// </summary>
+        [DataMember]
         public object RangeValueLeft { get; private set; }
+        [DataMember]
         public object RangeValueRight { get; private set; }
+        [DataMember]
         public bool InvertRegion { get; private set; }
 
         public override string ToString()

@@ -83,8 +83,10 @@ namespace Enterprise.Backup.MetadataStore.Internal.AsynchronousMetadataInserter
 
                                         // Complete must come before the completion callback and
                                         // the break; leaving the using block without it rolls the
-                                        // transaction back.
+                                        // transaction back. Disposing the scope commits, so the
+                                        // callback runs only for a committed insert.
                                         transaction.Complete();
+                                        transaction.Dispose();
 
                                         onTransactionCompleted();
 

@@ -60,12 +60,12 @@ namespace Enterprise.Backup.MetadataStore.Internal.Helpers
 			var inputStringValue = (foundNode is XmlAttribute) ? foundNode.Value : foundNode.InnerText;
 			var dotNetType = xsdType.Datatype.ValueType;
 
-			// We can't use Convert.ChangeType for DateTime, because not all formats are convertible
-			// to DateTime without type information. Well, if you use universal format and no time zones in strings, everything is ok.
-			// We are creating "RoundtripKind" DateTime kind because we don't need to store time zone information
+			// DateTime is parsed here rather than by the XSD datatype, which leaves a value with no time
+			// zone to be read as local time. Such a value is taken as universal time, because we don't
+			// need to store time zone information
 			object value = dotNetType == typeof(DateTime)
-				? DateTime.Parse(inputStringValue, CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind).ToUniversalTime() 
-				: Convert.ChangeType(inputStringValue, dotNetType);
+				? DateTime.Parse(inputStringValue, CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal | DateTimeStyles.AdjustToUniversal).ToUniversalTime() 
+				: xsdType.Datatype.ParseValue(inputStringValue, null, null);
 
 			return value;		
 		}

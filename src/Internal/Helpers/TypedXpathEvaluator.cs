@@ -32,7 +32,7 @@ namespace Enterprise.Backup.MetadataStore.Internal.Helpers
 			// string.
 			if (field.DatabaseFieldType == "datetime")
 			{
-				return DateTime.Parse(inputStringValue, CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind).ToUniversalTime();
+				return DateTime.Parse(inputStringValue, CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal | DateTimeStyles.AdjustToUniversal).ToUniversalTime();
 			}
 			else
 			{

@@ -8,8 +8,13 @@ namespace Enterprise.Backup.MetadataStore.Internal.DataAccessLayer.SqlServerCode
 	{
 		protected override SqlExpressionDescription GenerateSqlFilter( EnumerationPredicate predicate, SqlGenerationContext context )
 		{
-			// Each value gets its own parameter. An empty Values list produces "IN ()", which SQL
-			// Server rejects.
+			// An empty Values list matches nothing; SQL Server rejects "IN ()".
+			if( predicate.Values.Length == 0 )
+			{
+				return new SqlExpressionDescription( "(1!=1)", context.Parameters );
+			}
+
+			// Each value gets its own parameter.
 			var enumerableValues =
 				predicate.Values.Select( parameterValue => context.CreateParameter( parameterValue ) ).JoinToString( "," );
 				
