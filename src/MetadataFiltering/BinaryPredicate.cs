@@ -8,10 +8,10 @@ namespace Enterprise.Backup.MetadataStore.MetadataFiltering
     [DataContract]
     public sealed class BinaryPredicate : FieldPredicate
     {
-        public BinaryPredicate(string fieldName, BinaryPredicateTypes fieldPredicate, object parameter)
+        public BinaryPredicate(string fieldName, BinaryPredicateTypes predicateType, object parameter)
             : base(fieldName)
         {
-            PredicateType = fieldPredicate;
+            PredicateType = predicateType;
             Parameter = parameter;
         }
 
