@@ -63,11 +63,9 @@ namespace Enterprise.Backup.MetadataStore.Internal.Helpers
 			// DateTime is parsed here rather than by the XSD datatype, which leaves a value with no time
 			// zone to be read as local time. Such a value is taken as universal time, because we don't
 			// need to store time zone information
-			object value = dotNetType == typeof(DateTime)
+			return dotNetType == typeof(DateTime)
 				? DateTime.Parse(inputStringValue, CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal | DateTimeStyles.AdjustToUniversal).ToUniversalTime() 
 				: xsdType.Datatype.ParseValue(inputStringValue, null, null);
-
-			return value;		
 		}
 	}
 }

@@ -43,7 +43,7 @@ namespace Enterprise.Backup.MetadataStore.Internal.DataAccessLayer.SqlServerCode
 				
 				IXpathEvaluator xpathEvaluator = _useSchemaAwareEvaluator ? 
 					new SchemaTypeAwareXpathEvaluator(metadata.Xml, _payloadSchemaSet) :
-					(IXpathEvaluator) new TypedXpathEvaluator(metadata.Xml);
+					new TypedXpathEvaluator(metadata.Xml);
 
 				// Parsing or validation failures throw here, before any SQL runs.
 				var insertedParameterValues = GetIndexedFieldsValues(xpathEvaluator);
