@@ -69,7 +69,7 @@ namespace Enterprise.Backup.MetadataStore
         public static uint GetMetadataCount(this IMetadataProvider metadataProvider,
             MetadataFilteringExpression filteringExpression)
         {
-            return metadataProvider.GetMetadataStatistics(new StatisticsCalculationField("*", StatisticsFunctions.Count), filteringExpression);
+            return metadataProvider.GetMetadataStatistics(new StatisticsCalculationField(FieldPredicate.AnyField, StatisticsFunctions.Count), filteringExpression);
         }
 
         /// <summary>
@@ -92,13 +92,13 @@ namespace Enterprise.Backup.MetadataStore
             MetadataFilteringExpression metadataFilteringExpression, int lastRowMetadataIdOnPreviousIteration)
         {
             return new AndAggregatedExpression(new BinaryPredicate(
-                                                   "MetadataId", BinaryPredicateTypes.IsGreater, lastRowMetadataIdOnPreviousIteration),
+                                                   MetadataColumnNames.MetadataId, BinaryPredicateTypes.IsGreater, lastRowMetadataIdOnPreviousIteration),
                                                metadataFilteringExpression);
         }
 
         private static MetadataSortingRule[] CreateMetadataIdAscendingSortingRule()
         {
-            return new[] {new MetadataSortingRule("MetadataId", ListSortDirection.Ascending)};
+            return new[] {new MetadataSortingRule(MetadataColumnNames.MetadataId, ListSortDirection.Ascending)};
         }
     }
 }

@@ -101,7 +101,7 @@ namespace Enterprise.Backup.MetadataStore.Internal.DataAccessLayer.SqlServerCode
 		{
 			return new Metadata
 			       	{
-			       		MetadataId = Convert.ToInt32( reader["MetadataId"] ),
+			       		MetadataId = Convert.ToInt32( reader[MetadataColumnNames.MetadataId] ),
 			       		Xml = Convert.ToString( reader["RawXml"] ),
 			       	};
 		}
@@ -152,7 +152,7 @@ namespace Enterprise.Backup.MetadataStore.Internal.DataAccessLayer.SqlServerCode
 			return
 				metadataProvidingCriteria.SortingRule.Any()
 					? metadataProvidingCriteria.SortingRule
-					: new[] {new MetadataSortingRule( "MetadataId", ListSortDirection.Ascending ),};
+					: new[] {new MetadataSortingRule( MetadataColumnNames.MetadataId, ListSortDirection.Ascending ),};
 		}
 
 		private static string GenerateSortingRuleList( IEnumerable<MetadataSortingRule> sortingRule, string prefix )
@@ -193,7 +193,7 @@ namespace Enterprise.Backup.MetadataStore.Internal.DataAccessLayer.SqlServerCode
 		/// </summary>
 		private static string GetFieldReference( string tableAlias, string fieldName )
 		{
-			return fieldName == "*" ? fieldName : tableAlias + QuoteIdentifier( fieldName );
+			return fieldName == MetadataFiltering.FieldPredicate.AnyField ? fieldName : tableAlias + QuoteIdentifier( fieldName );
 		}
 
 		/// <summary>
